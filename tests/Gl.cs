@@ -7,16 +7,15 @@ using Xunit;
 
 namespace WindowsGame1
 {
-    // One game window and graphics device for all tests.
+    // One game, its window and graphics device for all tests.
     static class Gl
     {
-        public static readonly Game Game = Start();
+        public static readonly Game1 Game = Start();
         public static GraphicsDevice Device { get { return Game.GraphicsDevice; } }
 
-        static Game Start()
+        static Game1 Start()
         {
-            Game game = new Game();
-            new GraphicsDeviceManager(game).GraphicsProfile = GraphicsProfile.HiDef;
+            Game1 game = new Game1();
             game.RunOneFrame();
             return game;
         }
