@@ -20,15 +20,14 @@ namespace WindowsGame1
                     Texture2D.FromStream(Gl.Device, stream).GetData(0, new Rectangle(0, 0, 1, 1), pixel, 0, 1);
                     expected += pixel[0].ToVector3() / 4;
                 }
-            expected *= Vector3.Dot(Vector3.Up, Vector3.Normalize(new Vector3(0.5f, 1, 0.5f))) + 0.1f;
+            expected *= Gl.Light(Vector3.Up);
 
             Gl.Game.RunOneFrame();
             PresentationParameters screen = Gl.Device.PresentationParameters;
             Color[] middle = new Color[1];
             Gl.Device.GetBackBufferData(new Rectangle(screen.BackBufferWidth / 2, screen.BackBufferHeight / 2, 1, 1), middle, 0, 1);
 
-            Vector3 difference = expected * 255 - middle[0].ToVector3() * 255;
-            Assert.True(difference.Length() < 3, "expected " + expected * 255 + ", drew " + middle[0]);
+            Gl.AssertColour(expected, middle[0]);
         }
     }
 }

@@ -1,3 +1,4 @@
+using System;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Xunit;
@@ -32,6 +33,19 @@ namespace WindowsGame1
             target.GetData(pixels);
             target.Dispose();
             return pixels;
+        }
+
+        // How brightly draw_terrain's light, turned round, and its ambient term light a surface facing normal.
+        public static float Light(Vector3 normal)
+        {
+            return Vector3.Dot(normal, Vector3.Normalize(new Vector3(0.5f, 1, 0.5f))) + 0.1f;
+        }
+
+        public static void AssertColour(Vector3 expected, Color actual)
+        {
+            Vector3 difference = expected * 255 - new Vector3(actual.R, actual.G, actual.B);
+            Assert.True(Math.Abs(difference.X) <= 2 && Math.Abs(difference.Y) <= 2 && Math.Abs(difference.Z) <= 2,
+                "expected " + expected * 255 + ", drew " + actual);
         }
     }
 }

@@ -9,8 +9,6 @@ namespace WindowsGame1
     public class TerrainTests
     {
         static readonly Color[] Grounds = { new Color(240, 20, 20), new Color(200, 100, 40), new Color(20, 60, 220), new Color(30, 250, 90) };
-        // The light draw_terrain sets, turned round, against the ambient term it adds.
-        static readonly Vector3 ToLight = Vector3.Normalize(new Vector3(0.5f, 1, 0.5f));
 
         // Draws an 8 x 8 terrain, seen from above, whose height map's red rises by redPerStep along
         // x and whose weight maps named in whiteMaps are white (the rest black); returns the middle pixel.
@@ -39,29 +37,22 @@ namespace WindowsGame1
             return map;
         }
 
-        static void AssertColour(Vector3 expected, Color actual)
-        {
-            Vector3 difference = expected * 255 - new Vector3(actual.R, actual.G, actual.B);
-            Assert.True(Math.Abs(difference.X) <= 2 && Math.Abs(difference.Y) <= 2 && Math.Abs(difference.Z) <= 2,
-                "expected " + expected * 255 + ", drew " + actual);
-        }
-
         [Fact]
         public void FlatTerrainShowsItsWeightedTextureLit()
         {
-            AssertColour(Grounds[1].ToVector3() * (Vector3.Dot(Vector3.Up, ToLight) + 0.1f), DrawMiddle(0, 1));
+            Gl.AssertColour(Grounds[1].ToVector3() * Gl.Light(Vector3.Up), DrawMiddle(0, 1));
         }
 
         [Fact]
         public void WeightsAreNormalisedAndSlopesLitByTheirNormal()
         {
-            float flat = Vector3.Dot(Vector3.Up, ToLight) + 0.1f;
-            AssertColour((Grounds[0].ToVector3() + Grounds[2].ToVector3()) / 2 * flat, DrawMiddle(0, 0, 2));
+            float flat = Gl.Light(Vector3.Up);
+            Gl.AssertColour((Grounds[0].ToVector3() + Grounds[2].ToVector3()) / 2 * flat, DrawMiddle(0, 0, 2));
 
             // Red rising by 5 a step raises the height by 1 a step: the normal leans back toward -x.
-            float sloped = Vector3.Dot(Vector3.Normalize(new Vector3(-1, 1, 0)), ToLight) + 0.1f;
+            float sloped = Gl.Light(Vector3.Normalize(new Vector3(-1, 1, 0)));
             Assert.True(sloped < flat);
-            AssertColour(Grounds[3].ToVector3() * sloped, DrawMiddle(5, 3));
+            Gl.AssertColour(Grounds[3].ToVector3() * sloped, DrawMiddle(5, 3));
         }
     }
 }
