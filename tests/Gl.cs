@@ -22,7 +22,7 @@ namespace WindowsGame1
         }
 
         // Runs draw into a w x h render target and returns its pixels.
-        public static Color[] Render(int w, int h, System.Action draw)
+        public static Color[] Render(int w, int h, Action draw)
         {
             RenderTarget2D target = new RenderTarget2D(Device, w, h, false, SurfaceFormat.Color, DepthFormat.Depth24);
             Device.SetRenderTarget(target);

@@ -9,6 +9,8 @@ namespace WindowsGame1
     public class TerrainTests
     {
         static readonly Color[] Grounds = { new Color(240, 20, 20), new Color(200, 100, 40), new Color(20, 60, 220), new Color(30, 250, 90) };
+        // The shipped effect, read once for every terrain the tests draw.
+        static readonly Effect Effect = new Effect(Gl.Device, File.ReadAllBytes(Path.Combine(AppContext.BaseDirectory, "Content", "effects.mgfxo")));
 
         // Draws an 8 x 8 terrain, seen from above, whose height map's red rises by redPerStep along
         // x and whose weight maps named in whiteMaps are white (the rest black); returns the middle pixel.
@@ -17,8 +19,7 @@ namespace WindowsGame1
             Texture2D[] weightMaps = new Texture2D[4];
             for (int i = 0; i < 4; i++)
                 weightMaps[i] = Map(8, x => Array.IndexOf(whiteMaps, i) >= 0 ? Color.White : Color.Black);
-            Effect effect = new Effect(Gl.Device, File.ReadAllBytes(Path.Combine(AppContext.BaseDirectory, "Content", "effects.mgfxo")));
-            Terrain terrain = new Terrain(Gl.Device, effect, Map(8, x => new Color(redPerStep * x, 0, 0)),
+            Terrain terrain = new Terrain(Gl.Device, Effect, Map(8, x => new Color(redPerStep * x, 0, 0)),
                 Map(1, x => Grounds[0]), Map(1, x => Grounds[1]), Map(1, x => Grounds[2]), Map(1, x => Grounds[3]),
                 weightMaps[0], weightMaps[1], weightMaps[2], weightMaps[3]);
 
