@@ -175,6 +175,13 @@ namespace WindowsGame1
 
                     total += temp_vertices[x + z * terrain_width].TexWeights.W;
 
+                    // Where all four are zero, the four textures weigh the same.
+                    if (total == 0)
+                    {
+                        temp_vertices[x + z * terrain_width].TexWeights = Vector4.One;
+                        total = 4;
+                    }
+
                     // Dividing by the sum makes the four weights add up to 1, so the textures
                     // blend without brightening or darkening. For example, red values of 255, 255,
                     // 0 and 0 become 0.5, 0.5, 0 and 0.

@@ -49,6 +49,8 @@ namespace WindowsGame1
         {
             float flat = Gl.Light(Vector3.Up);
             Gl.AssertColour((Grounds[0].ToVector3() + Grounds[2].ToVector3()) / 2 * flat, DrawMiddle(0, 0, 2));
+            // Where all four weight maps are black, the four textures weigh the same.
+            Gl.AssertColour((Grounds[0].ToVector3() + Grounds[1].ToVector3() + Grounds[2].ToVector3() + Grounds[3].ToVector3()) / 4 * flat, DrawMiddle(0));
 
             // Red rising by 5 a step raises the height by 1 a step: the normal leans back toward -x.
             float sloped = Gl.Light(Vector3.Normalize(new Vector3(-1, 1, 0)));
