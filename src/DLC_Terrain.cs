@@ -159,8 +159,8 @@ namespace WindowsGame1
                     temp_vertices[x + z * terrain_width].Position = new Vector3(x, height_data[x, z], -z);
                     // Texture coordinates repeat the ground textures once every 50 grid steps. For
                     // example, x = 125 gives a U of 2.5.
-                    temp_vertices[x + z * terrain_width].TextureCoordinate.X = (float)x / terrainDetail;
-                    temp_vertices[x + z * terrain_width].TextureCoordinate.Y = (float)z / terrainDetail;
+                    temp_vertices[x + z * terrain_width].TextureCoordinate.X = x / terrainDetail;
+                    temp_vertices[x + z * terrain_width].TextureCoordinate.Y = z / terrainDetail;
                     temp_vertices[x + z * terrain_width].TexWeights.X = tex0_data[x, z];
                     temp_vertices[x + z * terrain_width].TexWeights.Y = tex1_data[x, z];
                     temp_vertices[x + z * terrain_width].TexWeights.Z = tex2_data[x, z];
