@@ -3,7 +3,6 @@ using System;
 
 
 
-using System.Linq;
 
 
 
@@ -270,7 +269,7 @@ namespace WindowsGame1
             // the 56-byte struct.
             VertexDeclaration vertexDeclaration = new VertexDeclaration(VertexMultitextured.VertexElements);
             terrain_vertex_buffer = new VertexBuffer(device, vertexDeclaration, vertices.Length, BufferUsage.WriteOnly);
-            terrain_vertex_buffer.SetData(vertices.ToArray());
+            terrain_vertex_buffer.SetData(vertices);
 
             // The indices are 32-bit because the element type is int. 16-bit indices could only
             // address 65536 vertices, which is a 256 x 256 map.
