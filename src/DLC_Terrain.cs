@@ -203,7 +203,7 @@ namespace WindowsGame1
         {
             // Normals are summed with +=, so they must start at zero.
             for (int i = 0; i < vertices.Length; i++)
-                vertices[i].Normal = new Vector3(0, 0, 0);
+                vertices[i].Normal = Vector3.Zero;
 
             for (int i = 0; i < indices.Length / 3; i++)
             {
